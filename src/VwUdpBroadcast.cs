@@ -1,0 +1,91 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace StatusViewer
+{
+    public class VwUdpBroadcast
+    {
+        const Int32 UDP_LOCAL_PORT = 31936;
+        const Int32 UDP_REMOTE_PORT = 31935;
+        UdpClient m_udpListener = null;
+        bool m_stopped = false;
+
+        public VwUdpBroadcast()
+        {
+        }
+
+        public void Start()
+        {
+            if (m_udpListener == null)
+            {
+                IPEndPoint ep = new IPEndPoint(IPAddress.Any, UDP_REMOTE_PORT);
+                m_udpListener = new UdpClient(ep);
+                // StartListening loops until Stop is called, so Start blocks the calling thread
+                // and must be run off the UI thread.
+                StartListening();
+            }
+        }
+
+        public void Stop()
+        {
+            try
+            {
+                m_stopped = true;
+                m_udpListener.Close();
+                m_udpListener = null;
+            }
+            catch { }
+        }
+
+        void StartListening()
+        {
+            while (!m_stopped)
+            {
+                try
+                {
+                    IPEndPoint remoteEndpoint = new IPEndPoint(IPAddress.Any, 0);
+                    // Closing the client in Stop makes this blocking Receive throw; the catch
+                    // swallows it and the loop then sees m_stopped and exits.
+                    Byte[] receiveBytes = m_udpListener.Receive(ref remoteEndpoint);
+                    String responseData = Encoding.ASCII.GetString(receiveBytes);
+                    if (!string.IsNullOrEmpty(responseData))
+                    {
+                        // A new parser is made for every datagram, so no parse state carries over
+                        // between replies.
+                        ProcessResp resp = new ProcessResp();
+                        resp.ParseReply("ethernet", responseData);
+                    }
+                }
+                catch { }
+            }
+        }
+
+        public void Send(IPAddress adapterAddress, String cmd)
+        {
+            // m_stopped is never reset, so after Stop every Send is ignored.
+            if (m_stopped)
+                return;
+
+            try
+            {
+                // Binding to the adapter's address picks the interface the broadcast leaves
+                // through.
+                UdpClient udpSender = new UdpClient(new IPEndPoint(adapterAddress, UDP_REMOTE_PORT));
+                udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
+                udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, 1);
+                // Commands go to UDP_LOCAL_PORT, while replies are received on UDP_REMOTE_PORT.
+                IPEndPoint iep2 = new IPEndPoint(IPAddress.Broadcast, UDP_LOCAL_PORT);
+                byte[] data2 = Encoding.ASCII.GetBytes(cmd);
+                int sentBytes = udpSender.Send(data2, data2.Length, iep2); ;
+                udpSender.Close();
+                string msg = String.Format("     SENT {0}, BYTES SENT {1}", adapterAddress, sentBytes);
+            }
+            catch
+            {
+            }
+        }
+    }
+    
+}
