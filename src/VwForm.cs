@@ -1,5 +1,9 @@
 using System;
 using System.Data;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace StatusViewer
@@ -10,11 +14,33 @@ namespace StatusViewer
 		// One table for every VwForm: ParseReply makes a new VwForm for each reply.
 		private static readonly object m_lock = new object();
 		private static readonly DataTable m_units = NewTable();
+		private VwUdpBroadcast m_udp = null;
+		private DataGridView m_grid = new DataGridView();
+		private ComboBox m_adapter = new ComboBox();
+		private TextBox m_command = new TextBox();
+		private System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer();
 		#endregion
 
 		#region Constructor
 		public VwForm()
 		{
+			Text = "StatusViewer";
+			Width = 1000;
+			m_grid.Dock = DockStyle.Fill;
+			m_grid.ReadOnly = true;
+			m_grid.AllowUserToAddRows = false;
+			m_command.Width = 300;
+			Button send = new Button();
+			send.Text = "Send";
+			send.Click += new EventHandler(Send_Click);
+			FlowLayoutPanel bar = new FlowLayoutPanel();
+			bar.Dock = DockStyle.Top;
+			bar.AutoSize = true;
+			bar.Controls.AddRange(new Control[] { m_adapter, m_command, send });
+			Controls.Add(m_grid);
+			Controls.Add(bar);
+			m_timer.Interval = 1000;
+			m_timer.Tick += delegate { m_grid.DataSource = Units(); m_grid.AutoResizeColumns(); };
 		}
 		#endregion
 
@@ -70,6 +96,37 @@ namespace StatusViewer
 			table.Columns.Add("LastSeen", typeof(DateTime));
 			table.PrimaryKey = new DataColumn[] { table.Columns["MacAddress"] };
 			return table;
+		}
+		#endregion
+
+		#region Window
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+				foreach (UnicastIPAddressInformation addr in nic.GetIPProperties().UnicastAddresses)
+					if (addr.Address.AddressFamily == AddressFamily.InterNetwork)
+						m_adapter.Items.Add(addr.Address.ToString());
+			// Start blocks while it listens, so it runs on its own thread.
+			m_udp = new VwUdpBroadcast();
+			Thread listener = new Thread(m_udp.Start);
+			listener.IsBackground = true;
+			listener.Start();
+			m_timer.Start();
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			m_timer.Stop();
+			m_udp.Stop();
+			base.OnFormClosed(e);
+		}
+
+		private void Send_Click(object sender, EventArgs e)
+		{
+			IPAddress adapter;
+			if (IPAddress.TryParse(m_adapter.Text, out adapter))
+				m_udp.Send(adapter, m_command.Text);
 		}
 		#endregion
 	}
