@@ -148,9 +148,7 @@ namespace StatusViewer
 				return true;
 			}
 
-			// A 17-field reply without "<LS" in field 0 still returns true, though nothing is
-			// saved.
-			return true;
+			return false;
 		}
 		
 		public int GetIPMode( string Reply )

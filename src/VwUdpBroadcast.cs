@@ -22,6 +22,7 @@ namespace StatusViewer
             {
                 IPEndPoint ep = new IPEndPoint(IPAddress.Any, UDP_REMOTE_PORT);
                 m_udpListener = new UdpClient(ep);
+                m_stopped = false;
                 // StartListening loops until Stop is called, so Start blocks the calling thread
                 // and must be run off the UI thread.
                 StartListening();
@@ -64,7 +65,7 @@ namespace StatusViewer
 
         public void Send(IPAddress adapterAddress, String cmd)
         {
-            // m_stopped is never reset, so after Stop every Send is ignored.
+            // After Stop, every Send is ignored until Start is called again.
             if (m_stopped)
                 return;
 

@@ -38,7 +38,9 @@ namespace StatusViewer.Tests
 			ProcessResp resp = new ProcessResp();
 			Assert.False(resp.ParseReply("ethernet", Reply("Lamp<LS", "bb:01") + ",x"));
 			Assert.False(resp.ParseReply("ethernet", Reply("Lamp<LS", "bb:02").Replace("00:14:c8:20", "00:14:c8:21")));
+			Assert.False(resp.ParseReply("ethernet", Reply("Lamp", "bb:03")));
 			Assert.Null(Unit("BB:01"));
+			Assert.Null(Unit("BB:03"));
 			Assert.Empty(VwForm.Units().Select("MacAddress LIKE '00:14:C8:21:*'"));
 		}
 

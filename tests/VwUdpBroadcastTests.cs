@@ -57,5 +57,18 @@ namespace StatusViewer.Tests
 		{
 			Assert.Equal("STATUS?", SendAndReceive(new VwUdpBroadcast(), "STATUS?"));
 		}
+
+		[Fact]
+		public void StartAfterStop_ListensAndSendsAgain()
+		{
+			VwUdpBroadcast udp = new VwUdpBroadcast();
+			Thread listener = Start(udp);
+			udp.Stop();
+			Assert.True(listener.Join(5000));
+			listener = Start(udp);
+			Assert.True(Recorded("cc:02"));
+			Assert.Equal("PING", SendAndReceive(udp, "PING"));
+			udp.Stop();
+		}
 	}
 }
