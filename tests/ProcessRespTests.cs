@@ -28,8 +28,8 @@ namespace StatusViewer.Tests
 			Assert.Equal(new object[] { "00:14:C8:20:AA:01", "Lamp", "10.0.0.20", "192.168.1.5", "DHCP", "ethernet", "2.1", "3", "10", "20", "30" },
 				new object[] { row[0], row[1], row[2], row[3], row[4], row[5], row[6], row[7], row[8], row[9], row[10] });
 
-			Assert.True(new ProcessResp().ParseReply("serial", Reply("<LSDesk", "aa:02")));
-			Assert.Equal("Desk", Unit("AA:02")["DeviceName"]);
+			Assert.True(new ProcessResp().ParseReply("serial", Reply("<LSDesk", "aa:01")));
+			Assert.Equal("Desk", Unit("AA:01")["DeviceName"]);
 		}
 
 		[Fact]
