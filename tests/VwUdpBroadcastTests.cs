@@ -65,7 +65,7 @@ namespace StatusViewer.Tests
 			Thread listener = Start(udp);
 			udp.Stop();
 			Assert.True(listener.Join(5000));
-			listener = Start(udp);
+			Start(udp);
 			Assert.True(Recorded("cc:02"));
 			Assert.Equal("PING", SendAndReceive(udp, "PING"));
 			udp.Stop();
