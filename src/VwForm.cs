@@ -125,8 +125,8 @@ namespace StatusViewer
 		private void Send_Click(object sender, EventArgs e)
 		{
 			IPAddress adapter;
-			if (IPAddress.TryParse(m_adapter.Text, out adapter))
-				m_udp.Send(adapter, m_command.Text);
+			if (IPAddress.TryParse(m_adapter.Text, out adapter) && !m_udp.Send(adapter, m_command.Text))
+				MessageBox.Show(this, "The command could not be sent from " + adapter + ".", Text);
 		}
 		#endregion
 	}

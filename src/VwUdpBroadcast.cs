@@ -63,28 +63,37 @@ namespace StatusViewer
             }
         }
 
-        public void Send(IPAddress adapterAddress, String cmd)
+        // Returns false when nothing was sent.
+        public bool Send(IPAddress adapterAddress, String cmd)
         {
             // After Stop, every Send is ignored until Start is called again.
             if (m_stopped)
-                return;
+                return false;
 
+            UdpClient udpSender = null;
             try
             {
                 // Binding to the adapter's address picks the interface the broadcast leaves
                 // through.
-                UdpClient udpSender = new UdpClient(new IPEndPoint(adapterAddress, UDP_REMOTE_PORT));
+                udpSender = new UdpClient(new IPEndPoint(adapterAddress, UDP_REMOTE_PORT));
                 udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                 udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, 1);
                 // Commands go to UDP_LOCAL_PORT, while replies are received on UDP_REMOTE_PORT.
                 IPEndPoint iep2 = new IPEndPoint(IPAddress.Broadcast, UDP_LOCAL_PORT);
                 byte[] data2 = Encoding.ASCII.GetBytes(cmd);
                 int sentBytes = udpSender.Send(data2, data2.Length, iep2); ;
-                udpSender.Close();
                 string msg = String.Format("     SENT {0}, BYTES SENT {1}", adapterAddress, sentBytes);
+                return true;
             }
             catch
             {
+                return false;
+            }
+            finally
+            {
+                // Closed on every path, so a failed Send leaves no socket on the reply port.
+                if (udpSender != null)
+                    udpSender.Close();
             }
         }
     }
