@@ -7,8 +7,8 @@ namespace StatusViewer
 {
     public class VwUdpBroadcast
     {
-        const Int32 UDP_LOCAL_PORT = 31936;
-        const Int32 UDP_REMOTE_PORT = 31935;
+        const Int32 UDP_UNIT_PORT = 31936;
+        const Int32 UDP_REPLY_PORT = 31935;
         UdpClient m_udpListener = null;
         bool m_stopped = false;
 
@@ -20,7 +20,7 @@ namespace StatusViewer
         {
             if (m_udpListener == null)
             {
-                IPEndPoint ep = new IPEndPoint(IPAddress.Any, UDP_REMOTE_PORT);
+                IPEndPoint ep = new IPEndPoint(IPAddress.Any, UDP_REPLY_PORT);
                 m_udpListener = new UdpClient(ep);
                 m_stopped = false;
                 // StartListening loops until Stop is called, so Start blocks the calling thread
@@ -75,11 +75,10 @@ namespace StatusViewer
             {
                 // Binding to the adapter's address picks the interface the broadcast leaves
                 // through.
-                udpSender = new UdpClient(new IPEndPoint(adapterAddress, UDP_REMOTE_PORT));
+                udpSender = new UdpClient(new IPEndPoint(adapterAddress, UDP_REPLY_PORT));
                 udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                 udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, 1);
-                // Commands go to UDP_LOCAL_PORT, while replies are received on UDP_REMOTE_PORT.
-                IPEndPoint iep2 = new IPEndPoint(IPAddress.Broadcast, UDP_LOCAL_PORT);
+                IPEndPoint iep2 = new IPEndPoint(IPAddress.Broadcast, UDP_UNIT_PORT);
                 byte[] data2 = Encoding.ASCII.GetBytes(cmd);
                 int sentBytes = udpSender.Send(data2, data2.Length, iep2); ;
                 string msg = String.Format("     SENT {0}, BYTES SENT {1}", adapterAddress, sentBytes);
