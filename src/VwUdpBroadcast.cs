@@ -78,10 +78,9 @@ namespace StatusViewer
                 udpSender = new UdpClient(new IPEndPoint(adapterAddress, UDP_REPLY_PORT));
                 udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                 udpSender.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, 1);
-                IPEndPoint iep2 = new IPEndPoint(IPAddress.Broadcast, UDP_UNIT_PORT);
-                byte[] data2 = Encoding.ASCII.GetBytes(cmd);
-                int sentBytes = udpSender.Send(data2, data2.Length, iep2); ;
-                string msg = String.Format("     SENT {0}, BYTES SENT {1}", adapterAddress, sentBytes);
+                IPEndPoint unitsEndpoint = new IPEndPoint(IPAddress.Broadcast, UDP_UNIT_PORT);
+                byte[] data = Encoding.ASCII.GetBytes(cmd);
+                udpSender.Send(data, data.Length, unitsEndpoint);
                 return true;
             }
             catch
