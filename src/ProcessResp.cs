@@ -103,11 +103,11 @@ namespace StatusViewer
 			// The reply must split into exactly 17 comma-separated fields, or it is rejected
 			// before any field is read.
 			var token = usReply.Split(new string[] { ","}, StringSplitOptions.None);
-	  
-		if( token.Length != 17 )
-		{
-			return false;
-		}
+
+			if( token.Length != 17 )
+			{
+				return false;
+			}
 			
 			if( token[0].Contains("<LS") )
 			{
