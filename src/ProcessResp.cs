@@ -138,9 +138,8 @@ namespace StatusViewer
 				colorGrn = token[10];
 				colorBlu = token[11];
 
-				VwForm vf = new VwForm();
-				vf.CheckNewUnit( macAddress );
 				VwForm form = new VwForm();
+				form.CheckNewUnit( macAddress );
 				form.SaveUnit( mode, dhcp, adapterIP, ipAddress, macAddress, deviceName );
 				VwForm.SaveColors( macAddress, currentColor, colorRed, colorGrn, colorBlu );
 				VwForm.SaveVersion( macAddress, version );
